@@ -107,11 +107,10 @@ namespace Cs_EVS_XYTP_Frame_HeatMap
 
                 // Populate heatmap buffer
                 uint offset = (uint)(((y * width) + x) * bytes_per_pixel);
-                // The BGR8 buffer is written here as red, green, blue at offsets 0, 1 and 2, so
-                // the first byte holds red even though BGR8 stores blue first.
-                dataHeatmap[offset] = (byte)red;
+                // BGR8 stores blue first, so blue, green and red go to offsets 0, 1 and 2.
+                dataHeatmap[offset] = (byte)blue;
                 dataHeatmap[offset + 1] = (byte)green;
-                dataHeatmap[offset + 2] = (byte)blue;
+                dataHeatmap[offset + 2] = (byte)red;
             }
 
             Console.WriteLine("{0}Create BGR heatmap from XYPT Frame", TAB2);

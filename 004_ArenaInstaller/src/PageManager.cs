@@ -89,7 +89,7 @@ namespace ArenaInstaller
                 #region WelcomePage Next/Back
                 case Pages.WelcomePage:
                     // Back is ignored because no page comes before the welcome page.
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // After the welcome page, go to the licence page if fresh install, upgrade or downgrade.
                         if (m_rootViewModel.DialogMode == DialogMode.FreshInstall || m_rootViewModel.DialogMode == DialogMode.Upgrade || m_rootViewModel.DialogMode == DialogMode.Downgrade)
@@ -109,7 +109,7 @@ namespace ArenaInstaller
                 #endregion
                 #region WelcomePageModifyRepair Next/Back
                 case Pages.WelcomePageModifyRepair:
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // User wants to repair the install.
                         if (ArenaBA.Model.PlannedAction == LaunchAction.Repair)
@@ -128,7 +128,7 @@ namespace ArenaInstaller
                 #endregion
                 #region LicencePage Next/Back
                 case Pages.LicencePage:
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         UpdateViewControls(Pages.InstallTypePage);
                     }
@@ -142,7 +142,7 @@ namespace ArenaInstaller
                 case Pages.InstallTypePage:
                     // An invalid path keeps the user on the install type page. Nothing else on
                     // this page changes.
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // Check path before continuing.
                         if (!m_rootViewModel.ValidateInstallPath())
@@ -187,7 +187,7 @@ namespace ArenaInstaller
                 #endregion
                 #region FeatureSelectionPage Next/Back
                 case Pages.FeatureSelectionPage:
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // Go to install confirmation page.
                         UpdateViewControls(Pages.ConfirmInstallPage);
@@ -203,7 +203,7 @@ namespace ArenaInstaller
                 // No other case in ChangePage leads here. This page is entered only by a direct
                 // SetSpecificPage or UpdateViewControls call.
                 case Pages.DriverSelectionPage:
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // Go to install confirmation page.
                         UpdateViewControls(Pages.ConfirmInstallPage);
@@ -224,7 +224,7 @@ namespace ArenaInstaller
                 #endregion
                 #region ConfirmInstallPage Next/Back
                 case Pages.ConfirmInstallPage:
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // Do install.
                         UpdateViewControls(Pages.ProgressPage);
@@ -246,7 +246,7 @@ namespace ArenaInstaller
                 #region ProgressPage Next/Back
                 case Pages.ProgressPage:
                     // Back is not handled, so the user cannot leave the progress page backwards.
-                    if (direction == PageDirection.Next)
+                    if (direction == PageDirection.Forward)
                     {
                         // Go to install final page.
                         UpdateViewControls(Pages.FinishPage);

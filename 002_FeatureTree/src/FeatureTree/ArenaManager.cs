@@ -278,8 +278,8 @@ namespace FeatureTree
 
     /// <summary>
     /// Parsing follows Convert rules, so bad text throws and the callers restore the shown value. A
-    /// command runs only for "1". Floats and integers take whole numbers in Int32 range, so "2.5"
-    /// throws. Node types not listed are left unchanged.
+    /// command runs only for "1". Floats take decimals such as "2.5"; integers take whole numbers in
+    /// Int32 range. Node types not listed are left unchanged.
     /// </summary>
     public void SetNodeValue(string UId, string nodeName, string val)
     {
@@ -311,7 +311,7 @@ namespace FeatureTree
       else if (nodeType == "intfIFloat")
       {
         IFloat fNode = (IFloat)node;
-        fNode.Value = (float)Convert.ToInt32(val);
+        fNode.Value = Convert.ToDouble(val);
       }
       else if (nodeType == "intfIInteger")
       {

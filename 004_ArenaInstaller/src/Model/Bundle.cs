@@ -145,7 +145,7 @@ namespace ArenaInstaller.Model
             {
                 if (feature.Id.Equals("feat.arena.core_runtime" + (Wow.Is64BitOperatingSystem ? ".x64" : ".x86")) ||
                     feature.Id.Equals("feat.arena.arenaview" + (Wow.Is64BitOperatingSystem ? ".x64" : ".x86")) ||
-                    feature.Id.Equals("feat.belrirel.driver" + (Wow.Is64BitOperatingSystem ? ".x64" : ".x86")))
+                    feature.Id.Equals("feat.lucid.driver" + (Wow.Is64BitOperatingSystem ? ".x64" : ".x86")))
                 {
                     feature.RequestedState = FeatureAction.AddLocal;
                 }

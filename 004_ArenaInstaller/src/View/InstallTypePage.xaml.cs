@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using ArenaInstaller.Model;
 using ArenaInstaller.ViewModel;
-using ArenaInstaller.Utility;
 
 
 namespace ArenaInstaller.View

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows;
-using ArenaInstaller.Utility;
 using ArenaInstaller.ViewModel;
 using ArenaInstaller.Properties;
 using System.IO;
@@ -20,7 +19,7 @@ namespace ArenaInstaller.View
             using (MemoryStream licStream = new MemoryStream())
             using (StreamWriter licWriter = new StreamWriter(licStream))
             {
-                licWriter.Write(ArenaInstaller.Properties.Resources.Lucid_EULA);
+                licWriter.Write(ArenaInstaller.Properties.Resources.Belrirel_EULA);
                 licWriter.Flush();
                 // The writer leaves the stream positioned at its end; without rewinding, Load
                 // would read nothing.

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using ArenaInstaller.Utility;
 using ArenaInstaller.ViewModel;
 using System.Windows;
 

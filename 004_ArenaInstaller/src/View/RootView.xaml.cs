@@ -9,7 +9,6 @@ using ArenaInstaller.ViewModel;
 using System.Windows.Markup;
 using System.Windows.Navigation;
 using System.Windows.Data;
-using ArenaInstaller.Utility;
 using System.Xml.Serialization;
 
 namespace ArenaInstaller.View

@@ -9,7 +9,7 @@ namespace ArenaInstaller.ViewModel
         /// <summary>
         /// Represents the install state. Current is absent, target is present.
         /// </summary>
-        Install,
+        FreshInstall,
 
         /// <summary>
         /// Represents the modify repair state. Current is present, target is present.

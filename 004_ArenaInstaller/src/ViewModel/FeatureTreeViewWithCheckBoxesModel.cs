@@ -27,7 +27,7 @@ namespace ArenaInstaller.ViewModel
 
             FeatureTreeViewWithCheckboxesModel package_node = new FeatureTreeViewWithCheckboxesModel("Arena Runtime Packages");
 
-            FeatureTreeViewWithCheckboxesModel core_runtime_node = new FeatureTreeViewWithCheckboxesModel("Arena Core(C++) Runtime", "feat.arena.core_runtime", "msi.arena.core_runtime");
+            FeatureTreeViewWithCheckboxesModel core_runtime_node = new FeatureTreeViewWithCheckboxesModel("Arena Core (C++) Runtime", "feat.arena.core_runtime", "msi.arena.core_runtime");
             FeatureTreeViewWithCheckboxesModel cs_runtime_node = new FeatureTreeViewWithCheckboxesModel("Arena C# Runtime", "feat.arena.cs_runtime", "msi.arena.cs_runtime");
             FeatureTreeViewWithCheckboxesModel c_runtime_node = new FeatureTreeViewWithCheckboxesModel("Arena C Runtime", "feat.arena.c_runtime", "msi.arena.c_runtime");
 

@@ -509,7 +509,7 @@ namespace ArenaInstaller.ViewModel
             get
             {
                 Pages curPage = m_pageManager.CurrPage;
-                if (curPage == Pages.WelcomeInitialPage)
+                if (curPage == Pages.WelcomePage)
                     return true;
                 else if (curPage == Pages.LicencePage && LicenceAcceptCheckbox)
                     return true;
