@@ -7,7 +7,6 @@ namespace ArenaNET
 {
     public enum EPfncFormat : UInt64
     {
-        PfncFormat_Mono8 = 0x01080001,
         PfncFormat_BGR8 = 0x02180015
     }
 

@@ -15,10 +15,6 @@ namespace ArenaInstaller.ViewModel
     public class InstallationViewModel
     {
         private RootViewModel m_root;
-        private ICommand m_installCommand;
-        private ICommand m_installModifyCommand;
-        private ICommand m_repairCommand;
-        private ICommand m_uninstallCommand;
 
         public InstallationViewModel(RootViewModel root)
         {
@@ -37,6 +33,21 @@ namespace ArenaInstaller.ViewModel
             ba.ExecuteProgress += (sender, e) => Progress(e, e.OverallPercentage);
             ba.Progress += (sender, e) => Progress(e, e.OverallPercentage);
             ba.ApplyComplete += ApplyComplete;
+
+            InstallCommand = new RelayCommand(
+                param => { ApplyFeatureTree(); Plan(LaunchAction.Install); },
+                param => m_root.InstallButtonEnabled);
+            InstallModifyCommand = new RelayCommand(
+                param => { ApplyFeatureTree(); Plan(LaunchAction.Modify); },
+                param => m_root.InstallModifyButtonEnabled);
+            // PlannedAction is set before the page moves on, so the page manager goes straight to
+            // progress.
+            RepairCommand = new RelayCommand(
+                param => Plan(LaunchAction.Repair),
+                param => m_root.RepairButtonEnabled);
+            UninstallCommand = new RelayCommand(
+                param => { m_root.Bundle.ConfigureForUninstall(); Plan(LaunchAction.Uninstall); },
+                param => m_root.UninstallButtonEnabled);
         }
 
         public Version InstalledNewerVersion { get; private set; }
@@ -49,63 +60,13 @@ namespace ArenaInstaller.ViewModel
 
         #region Commands
 
-        public ICommand InstallCommand
-        {
-            get
-            {
-                if (m_installCommand == null)
-                {
-                    m_installCommand = new RelayCommand(
-                        param => { ApplyFeatureTree(); Plan(LaunchAction.Install); },
-                        param => m_root.InstallButtonEnabled);
-                }
-                return m_installCommand;
-            }
-        }
+        public ICommand InstallCommand { get; }
 
-        public ICommand InstallModifyCommand
-        {
-            get
-            {
-                if (m_installModifyCommand == null)
-                {
-                    m_installModifyCommand = new RelayCommand(
-                        param => { ApplyFeatureTree(); Plan(LaunchAction.Modify); },
-                        param => m_root.InstallModifyButtonEnabled);
-                }
-                return m_installModifyCommand;
-            }
-        }
+        public ICommand InstallModifyCommand { get; }
 
-        public ICommand RepairCommand
-        {
-            get
-            {
-                if (m_repairCommand == null)
-                {
-                    // PlannedAction is set before the page moves on, so the page manager goes
-                    // straight to progress.
-                    m_repairCommand = new RelayCommand(
-                        param => Plan(LaunchAction.Repair),
-                        param => m_root.RepairButtonEnabled);
-                }
-                return m_repairCommand;
-            }
-        }
+        public ICommand RepairCommand { get; }
 
-        public ICommand UninstallCommand
-        {
-            get
-            {
-                if (m_uninstallCommand == null)
-                {
-                    m_uninstallCommand = new RelayCommand(
-                        param => { m_root.Bundle.ConfigureForUninstall(); Plan(LaunchAction.Uninstall); },
-                        param => m_root.UninstallButtonEnabled);
-                }
-                return m_uninstallCommand;
-            }
-        }
+        public ICommand UninstallCommand { get; }
 
         private void ApplyFeatureTree()
         {
