@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Sdcb.SimdCodecs.Abstractions;
-using Sdcb.SimdCodecs.Png;
 using Sdcb.SimdCodecs.Pnm;
 using Sdcb.SimdCodecs.Qoi;
 
@@ -136,7 +135,6 @@ namespace ArenaNET
                 throw new InvalidOperationException("Compressed images need the pixel format QOI_Mono8");
             if (m_pixels == null)
                 throw new InvalidOperationException("This camera has no image");
-            m_frameId++;
             return new CompressedImage(QoiEncoder.Encode(m_pixels, (int)m_width, (int)m_height, PixelFormat.Gray8));
         }
 
@@ -148,26 +146,14 @@ namespace ArenaNET
                 throw new InvalidOperationException("The stream is not started");
         }
 
-        // The camera's picture, as 8-bit grey, from a PNG or a Netpbm file.
+        // The camera's picture, as 8-bit grey, from a Netpbm file.
         private static byte[] ReadGrey(byte[] file, out uint width, out uint height)
         {
-            byte[] pixels;
-            if (PngImageDecoder.CanDecode(file))
-            {
-                PngImageDecoder.TryReadInfo(file, out ImageInfo info);
-                pixels = new byte[info.Width * info.Height];
-                PngImageDecoder.TryDecodeInto(file, pixels, info.Width, PixelFormat.Gray8, DecodeOptions.Default, default);
-                width = (uint)info.Width;
-                height = (uint)info.Height;
-            }
-            else
-            {
-                PnmInfo info = PnmDecoder.ReadInfo(file);
-                pixels = new byte[info.Width * info.Height];
-                PnmDecoder.DecodeTo(file, pixels, PixelFormat.Gray8, 0);
-                width = (uint)info.Width;
-                height = (uint)info.Height;
-            }
+            PnmInfo info = PnmDecoder.ReadInfo(file);
+            byte[] pixels = new byte[info.Width * info.Height];
+            PnmDecoder.DecodeTo(file, pixels, PixelFormat.Gray8, 0);
+            width = (uint)info.Width;
+            height = (uint)info.Height;
             return pixels;
         }
     }

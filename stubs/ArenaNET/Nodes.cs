@@ -167,7 +167,6 @@ namespace ArenaNET
         }
 
         public override void FromString(string value) => Value = Boolean.Parse(value);
-        public override string ToString() => Value.ToString();
     }
 
     class FloatNode : Node, IFloat
@@ -197,7 +196,6 @@ namespace ArenaNET
         }
 
         public override void FromString(string value) => Value = Double.Parse(value, CultureInfo.InvariantCulture);
-        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
     }
 
     class IntegerNode : Node, IInteger
@@ -232,7 +230,6 @@ namespace ArenaNET
         internal void Update(long value) => m_value = value;
 
         public override void FromString(string value) => Value = Int64.Parse(value, CultureInfo.InvariantCulture);
-        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
     }
 
     class StringNode : Node, IString
@@ -251,7 +248,6 @@ namespace ArenaNET
         }
 
         public override void FromString(string value) => Value = value;
-        public override string ToString() => Value;
     }
 
     class CommandNode : Node, ICommand

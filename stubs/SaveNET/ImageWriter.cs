@@ -1,5 +1,5 @@
-// Stand-in for the image writer of the image-saving library SaveNET. It writes 8-bit data as a
-// grey image and 24-bit data as BGR8 colour, to a PNG after SetPng or to a JPEG for a .jpg name.
+// Stand-in for the image writer of the image-saving library SaveNET. After SetPng it writes 8-bit
+// data as a grey PNG; for a .jpg name, a JPEG of 8-bit grey or 24-bit BGR8 colour data.
 using System;
 using System.IO;
 using Sdcb.SimdCodecs.Jpeg;
@@ -59,7 +59,7 @@ namespace SaveNET
             string extension = Path.GetExtension(m_fileName).ToLowerInvariant();
             byte[] file;
             if (m_png)
-                file = channels == 1 ? PngWriter.EncodeGray8(pixels, width, height, new PngWriteOptions()) : PngWriter.EncodeRgb8(pixels, width, height, new PngWriteOptions());
+                file = PngWriter.EncodeGray8(pixels, width, height, new PngWriteOptions());
             else if (extension == ".jpg" || extension == ".jpeg")
                 file = JpegEncoder.Encode(pixels, width, height, channels, new JpegEncodeOptions { Quality = 95, Subsampling = JpegSubsampling.Chroma444 });
             else

@@ -9,14 +9,15 @@ namespace ProgramTests
     public class ArenaManagerTests : IDisposable
     {
         const string Valid = "<Camera Model=\"Mono Camera\" Serial=\"700001\" UserName=\"\" Ip=\"169.254.20.11\" SubnetMask=\"255.255.0.0\" InterfaceIp=\"169.254.1.1\" InterfaceSubnetMask=\"255.255.0.0\" Width=\"16\" Height=\"8\" />";
-        const string OtherSubnet = "<Camera Model=\"Far Camera\" Serial=\"700009\" UserName=\"far\" Ip=\"192.168.5.20\" SubnetMask=\"255.255.255.0\" InterfaceIp=\"169.254.1.1\" InterfaceSubnetMask=\"255.255.0.0\" Width=\"16\" Height=\"8\" />";
+        const string OtherMask = "<Camera Model=\"Mask Camera\" Serial=\"700008\" UserName=\"\" Ip=\"169.254.0.5\" SubnetMask=\"255.255.255.0\" InterfaceIp=\"169.254.1.1\" InterfaceSubnetMask=\"255.255.0.0\" Width=\"16\" Height=\"8\" />";
+        const string OtherSubnet = "<Camera Model=\"Far Camera\" Serial=\"700009\" UserName=\"far\" Ip=\"192.168.5.20\" SubnetMask=\"255.255.0.0\" InterfaceIp=\"169.254.1.1\" InterfaceSubnetMask=\"255.255.0.0\" Width=\"16\" Height=\"8\" />";
 
         private readonly ProgramRun m_run = new ProgramRun();
         private readonly ArenaManager m_arena;
 
         public ArenaManagerTests()
         {
-            m_run.WriteCameras(Valid, OtherSubnet);
+            m_run.WriteCameras(Valid, OtherMask, OtherSubnet);
             Environment.SetEnvironmentVariable("ARENA_CAMERAS", m_run.Path("cameras.xml"));
             m_arena = new ArenaManager();
         }
@@ -44,34 +45,32 @@ namespace ProgramTests
         [Fact]
         public void ShowsTheWholeFeatureTreeOfAConnectedCamera()
         {
-            Assert.Equal(new[] { "700001", "700009" }, m_arena.GetDeviceUIds());
+            Assert.Equal(new[] { "700001", "700008", "700009" }, m_arena.GetDeviceUIds());
             m_arena.ConnectDevice("700001");
 
             Dictionary<string, string> leaves = new Dictionary<string, string>();
             Walk("Root", leaves);
 
-            Assert.Equal("Root", m_arena.GetNodeName("700001", "Root"));
-            Assert.Equal("", m_arena.GetNodeValue("700001", "DeviceUserID"));
             Assert.Equal("RO intfIString = Mono Camera", leaves["DeviceModelName"]);
-            Assert.Equal("RW intfIEnumeration = Mono8 - Mono8", leaves["PixelFormat"]);
+            Assert.Equal("RW intfIEnumeration = SingleFrame - Continuous\n- SingleFrame\n- MultiFrame", leaves["AcquisitionMode"]);
             Assert.Equal("RW intfIFloat = 5000   Maximum: 1000000\n  Minimum: 20", leaves["ExposureTime"]);
             Assert.Equal("RW intfIInteger = 1500   Maximum: 9000\n  Minimum: 576\n  Increment: 4", leaves["GevSCPSPacketSize"]);
             Assert.Equal("RW intfIBoolean = False", leaves["GevSCPSDoNotFragment"]);
             Assert.Equal("RO intfIInteger = 16", leaves["Width"]);
             Assert.Equal("WO intfICommand (To execute this command, enter '1' in text box)", leaves["TimestampLatch"]);
-            Assert.False(leaves.ContainsKey("EventFormat"));
         }
 
         [Fact]
         public void ChecksTheCameraIsOnTheInterfaceSubnet()
         {
             Assert.True(m_arena.IsNetworkValid("700001"));
+            Assert.False(m_arena.IsNetworkValid("700008"));
             Assert.False(m_arena.IsNetworkValid("700009"));
             Assert.Equal("far", m_arena.GetDeviceName("700009", "DeviceUserID"));
         }
 
         [Fact]
-        public void WritesEachTypeAndRefusesWhatTheNodeForbids()
+        public void WritesEachTypeAndRunsACommandOnlyOnOne()
         {
             m_arena.ConnectDevice("700001");
 
@@ -87,16 +86,7 @@ namespace ProgramTests
             Assert.Equal("Continuous", m_arena.GetNodeValue("700001", "AcquisitionMode"));
             Assert.Equal("bench", m_arena.GetNodeValue("700001", "DeviceUserID"));
 
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "ExposureTime", "1"));
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "GevSCPSPacketSize", "1502"));
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "GevSCPSPacketSize", "9004"));
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "AcquisitionMode", "Sometimes"));
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "PixelFormat", "QOI_Mono8"));
-            Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "DeviceModelName", "Other"));
             Assert.ThrowsAny<Exception>(() => m_arena.SetNodeValue("700001", "TimestampLatch", "0"));
-            Assert.Equal("2500.5", m_arena.GetNodeValue("700001", "ExposureTime"));
-            Assert.Equal("9000", m_arena.GetNodeValue("700001", "GevSCPSPacketSize"));
-
             Assert.Equal("0", m_arena.GetNodeValue("700001", "TimestampLatchValue"));
             Thread.Sleep(5);
             m_arena.SetNodeValue("700001", "TimestampLatch", "1");

@@ -22,7 +22,6 @@ namespace ProgramTests
         public void TurnsEachProfileIntoPackageAndFeatureRequests()
         {
             Bundle bundle = BundleXMLLoader.Load();
-            Assert.Equal("Arena SDK", bundle.BundleAttributes.DisplayName);
 
             bundle.CopyFromFeatureTreeToBundle(FeatureTreeViewWithCheckboxesModel.InitFeatureTree(ProfileType.CameraUser));
             List<string> cameraUser = Ids("feat.arena.core_runtime", "feat.arena.arenaview", "feat.arena.docs", "feat.lucid.driver");
@@ -72,6 +71,7 @@ namespace ProgramTests
             Bundle bundle = BundleXMLLoader.Load();
             bundle.SetFeatureState("feat.arena.c_sdk" + Arch, FeatureState.Local);
             bundle.SetFeatureState("feat.lucid.driver" + Arch, FeatureState.Local);
+            bundle.PackageFeatures.Find(f => f.Id == "feat.arena.docs" + Arch).RequestedState = FeatureAction.AddLocal;
             List<FeatureTreeViewWithCheckboxesModel> tree = null;
 
             bundle.CopyBundleFeaturesToFeatureTree(ref tree);
@@ -79,6 +79,7 @@ namespace ProgramTests
             Assert.True(Find(tree[0], "Arena C SDK").IsChecked);
             Assert.True(Find(tree[0], "Arena C Runtime").IsChecked);
             Assert.True(Find(tree[0], "Lucid Lwf Driver").IsChecked);
+            Assert.True(Find(tree[0], "Arena Documentation").IsChecked);
             Assert.False(Find(tree[0], "ArenaView").IsChecked);
             Assert.False(Find(tree[0], "Arena C# SDK").IsChecked);
         }

@@ -10,7 +10,8 @@ namespace ArenaInstaller.ViewModel
     /// <summary>
     /// Joins the wizard to the installer engine: detection fills the Bundle and picks the dialog
     /// mode, planning takes each request from the Bundle, and applying reports progress and the
-    /// result. The install, modify, repair and uninstall commands start a plan.
+    /// result. The install, modify, repair and uninstall commands start a plan. WPF asks the
+    /// commands again only after input, so each change the engine makes asks it at once.
     /// </summary>
     public class InstallationViewModel
     {
@@ -29,9 +30,10 @@ namespace ArenaInstaller.ViewModel
             ba.PlanMsiFeature += PlanMsiFeature;
             ba.PlanComplete += PlanComplete;
             ba.ExecutePackageBegin += ExecutePackageBegin;
-            ba.CacheAcquireProgress += (sender, e) => Progress(e, e.OverallPercentage);
-            ba.ExecuteProgress += (sender, e) => Progress(e, e.OverallPercentage);
-            ba.Progress += (sender, e) => Progress(e, e.OverallPercentage);
+            ba.CacheAcquireProgress += (sender, e) => Progress(e);
+            ba.ExecuteProgress += (sender, e) => Progress(e);
+            // The bar follows the engine's overall progress alone.
+            ba.Progress += (sender, e) => { m_root.ProgressStatusVal = e.OverallPercentage; Progress(e); };
             ba.ApplyComplete += ApplyComplete;
 
             InstallCommand = new RelayCommand(
@@ -162,8 +164,12 @@ namespace ArenaInstaller.ViewModel
                     }
                     BAModel.PlannedAction = BAModel.Command.Action;
                     m_root.InstallState = InstallationState.Planning;
+                    // The progress header follows the dialog mode, which is known only now.
+                    if (BAModel.Command.Display == Display.Passive)
+                        m_root.PageManager.SetSpecificPage(Pages.ProgressPage);
                     BAModel.Engine.Plan(BAModel.Command.Action);
                 }
+                CommandManager.InvalidateRequerySuggested();
             });
         }
 
@@ -194,6 +200,7 @@ namespace ArenaInstaller.ViewModel
             {
                 m_root.PreApplyState = m_root.InstallState;
                 m_root.InstallState = InstallationState.Applying;
+                ArenaBA.Dispatcher.Invoke(() => CommandManager.InvalidateRequerySuggested());
                 BAModel.Engine.Apply(m_root.ViewWindowHandle);
             }
             else
@@ -212,13 +219,12 @@ namespace ArenaInstaller.ViewModel
         {
             Package package = m_root.Bundle.Packages.Find(p => p.Id == e.PackageId);
             m_root.ProgressStatusText = package != null ? package.DisplayName : e.PackageId;
-            Progress(e, m_root.ProgressStatusVal);
+            Progress(e);
         }
 
         // Every progress answer cancels once Cancel has been pressed.
-        private void Progress(ResultEventArgs e, int percentage)
+        private void Progress(ResultEventArgs e)
         {
-            m_root.ProgressStatusVal = percentage;
             if (m_root.CancelButtonPressed)
             {
                 e.Result = Result.Cancel;
@@ -237,7 +243,11 @@ namespace ArenaInstaller.ViewModel
         private void Finish()
         {
             if (FullUI)
-                ArenaBA.Dispatcher.Invoke(() => m_root.PageManager.ChangePage(PageDirection.Forward));
+                ArenaBA.Dispatcher.Invoke(() =>
+                {
+                    m_root.PageManager.ChangePage(PageDirection.Forward);
+                    CommandManager.InvalidateRequerySuggested();
+                });
             else
                 ArenaBA.Dispatcher.InvokeShutdown();
         }
