@@ -73,9 +73,9 @@ namespace Cs_EVS_XYTP_Frame_HeatMap
                 // timestamp = thres4 -> magenta
                 if (timestamp <= threshold1)
                 {
-                    // With all events at one timestamp, timeDiff is 0, so this divides 0 by 0 and
-                    // gives NaN. The byte cast of NaN is unspecified in C#.
-                    double ratio = (timestamp - minTimestamp) / (threshold1 - minTimestamp);
+                    // With all events at one timestamp, timeDiff is 0 and every event is drawn
+                    // blue, as the earliest.
+                    double ratio = timeDiff > 0 ? (timestamp - minTimestamp) / (threshold1 - minTimestamp) : 0;
                     red = 0;
                     green = 255 * ratio;
                     blue = 255;
@@ -210,16 +210,16 @@ namespace Cs_EVS_XYTP_Frame_HeatMap
             catch (System.Exception exception)
             {
                 // Only exceptions whose message contains "not implemented" restore the acquisition
-                // mode and are rethrown to Main. Any other exception is swallowed here, and no
-                // setting is restored.
+                // mode here, as the stream has not started yet. Every exception is rethrown to
+                // Main, which destroys the device.
                 if (exception.Message.Contains("not implemented"))
                 {
                     // Restore acquisition mode initial value
                     enumAcquisitionMode.FromString(acquisitionModeInitialSymbolic);
                     // Console message
                     Console.WriteLine("{0}\nConnected camera does not support any EventFormats\n", TAB1);
-                    throw;
                 }
+                throw;
             }
         }
 
@@ -270,9 +270,11 @@ namespace Cs_EVS_XYTP_Frame_HeatMap
         {
             Console.WriteLine("Cs_EVS_XYTP_Frame_HeatMap");
 
+            ISystem system = null;
+            IDevice device = null;
             try
             {
-                ISystem system = Arena.OpenSystem();
+                system = Arena.OpenSystem();
                 // This waits up to 100 ms for devices to be discovered before the list is read.
                 system.UpdateDevices(100);
                 if (system.Devices.Count == 0)
@@ -284,21 +286,26 @@ namespace Cs_EVS_XYTP_Frame_HeatMap
 
                 IDeviceInfo selectedDeviceInfo = SelectDevice(system.Devices);
 
-                IDevice device = system.CreateDevice(selectedDeviceInfo);
+                device = system.CreateDevice(selectedDeviceInfo);
 
                 Console.WriteLine("Commence example\n");
 
                 AcquireAndSaveImage(device);
 
                 Console.WriteLine("\nExample complete");
-
-                // The device is destroyed before the system is closed.
-                system.DestroyDevice(device);
-                Arena.CloseSystem(system);
             }
             catch (Exception e)
             {
                 Console.WriteLine("Exception thrown: {0}", e.Message);
+            }
+            finally
+            {
+                // The device is destroyed before the system is closed, also after an error or
+                // when no camera is found.
+                if (device != null)
+                    system.DestroyDevice(device);
+                if (system != null)
+                    Arena.CloseSystem(system);
             }
 
             Console.WriteLine("Press enter to complete");

@@ -656,6 +656,8 @@ namespace ArenaInstaller
             m_rootViewModel.InstallModifyButtonEnabled       = false;
             m_rootViewModel.NextButtonEnabled                = false;
             m_rootViewModel.UninstallButtonEnabled           = false;
+            m_rootViewModel.RepairButtonEnabled              = false;
+            m_rootViewModel.ModifyButtonEnabled              = false;
 
             // Disable the install folder change controls.
             m_rootViewModel.InstallType_ChangeInstallDirControlsEnabled = false;

@@ -52,6 +52,21 @@ namespace ProgramTests
         }
 
         [Fact]
+        public void ReportsAnImageThatCannotBeSaved()
+        {
+            using ProgramRun run = new ProgramRun();
+            File.WriteAllText(run.Path("events.csv"), "1,1,100,1\n");
+            run.WriteCameras(EventCamera);
+            // A file stands where the heat map's folder goes.
+            File.WriteAllText(run.Path("Cs_EVS_XYTP_Frame_HeatMap"), "");
+
+            string output = run.Run(Program, "\n");
+
+            Assert.Contains("Exception thrown:", output);
+            Assert.DoesNotContain("Example complete", output);
+        }
+
+        [Fact]
         public void ReportsACameraWithoutEvents()
         {
             using ProgramRun run = new ProgramRun();

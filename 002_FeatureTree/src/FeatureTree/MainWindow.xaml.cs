@@ -117,7 +117,8 @@ namespace FeatureTree
     }
 
     /// <summary>
-    /// Enter commits the edit. LostFocus commits too, so the same text can be written twice.
+    /// Enter commits the edit. LostFocus commits too, but not the text that was last committed, so
+    /// a command run with Enter is not run again when the box loses focus.
     /// </summary>
     private void NodeInfo_KeyUp(object sender, KeyEventArgs e)
     {
@@ -143,6 +144,7 @@ namespace FeatureTree
             // The inner catch restores the shown value. If rereading also throws, the outer catch
             // rebuilds the device list.
             Arena.SetNodeValue(treeItem.UId, treeItem.Title, str);
+            box.Tag = str;
           }
           catch
           {
@@ -163,6 +165,10 @@ namespace FeatureTree
     {
       TextBox box = sender as TextBox;
       string str = box.GetLineText(0);
+      if (str == box.Tag as string)
+      {
+        return;
+      }
 
       // if any of the Arena methods throw an exception
       try
@@ -175,6 +181,7 @@ namespace FeatureTree
           try
           {
             Arena.SetNodeValue(treeItem.UId, treeItem.Title, str);
+            box.Tag = str;
           }
           catch
           {

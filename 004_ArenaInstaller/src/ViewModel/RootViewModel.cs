@@ -962,7 +962,7 @@ namespace ArenaInstaller.ViewModel
                 if (changeInstallDirCommand == null)
                 {
                     changeInstallDirCommand = new RelayCommand(
-                        param => { lock (this) { InstallType_InstallDirectory = BAModel.InstallDirectory = PromptForInstallDirectory(); } }
+                        param => { lock (this) { string dir = PromptForInstallDirectory(); if (dir != "") InstallType_InstallDirectory = BAModel.InstallDirectory = dir; } }
                         );
                 }
                 return changeInstallDirCommand;
@@ -978,7 +978,7 @@ namespace ArenaInstaller.ViewModel
             string tmpPath = "";
             ArenaBA.Dispatcher.Invoke(() =>
             {
-                var fbd = new FolderBrowserDialog();
+                using var fbd = new FolderBrowserDialog();
                 // Starting at My Computer lets the user choose from any drive.
                 fbd.RootFolder = Environment.SpecialFolder.MyComputer;
 
@@ -1082,7 +1082,8 @@ namespace ArenaInstaller.ViewModel
         public bool CancelEnabled
         {
             // Mirrors CancelCommand.CanExecute. The notification for this property is raised
-            // whenever DetectState or InstallState changes, because both can change the result.
+            // whenever DetectState, InstallState or Canceled changes, because each can change the
+            // result.
             get { return CancelCommand.CanExecute(this); }
         }
 
@@ -1097,6 +1098,7 @@ namespace ArenaInstaller.ViewModel
                 {
                     canceled = value;
                     OnPropertyChanged(nameof(Canceled));
+                    OnPropertyChanged(nameof(CancelEnabled));
                 }
             }
         }
