@@ -135,7 +135,7 @@ namespace Cs_Acquisition_CompressedImageHandling
 
             // Get compressed image
             Console.WriteLine("{0}Getting compressed image", TAB2);
-            ICompressedImage compressedImage = (ICompressedImage)device.GetCompressedImage(TIMEOUT);
+            ICompressedImage compressedImage = device.GetCompressedImage(TIMEOUT);
 
             // Report the compressed image size
             Console.WriteLine("{0}QOI_Mono8 compressed image size: {1} bytes", TAB2, compressedImage.SizeFilled);

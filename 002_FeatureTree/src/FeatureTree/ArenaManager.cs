@@ -143,7 +143,6 @@ namespace FeatureTree
       }
       else if (nodeType == "intfICommand")
       {
-        ICommand cNode = (ICommand)node;
         value = "0";
       }
       else if (nodeType == "intfIEnumEntry")
@@ -197,7 +196,6 @@ namespace FeatureTree
 
       if (nodeType == "intfICommand")
       {
-        ICommand cNode = (ICommand)node;
         value = "(To execute this command, enter '1' in text box)";
       }
       else if (nodeType == "intfIEnumeration")
@@ -260,8 +258,8 @@ namespace FeatureTree
       {
         if (m_deviceInfos[i].SerialNumber == UId)
         {
-          uint ipAddress = (uint)m_deviceInfos[i].IpAddress;
-          uint subnetMask = (uint)m_deviceInfos[i].SubnetMask;
+          uint ipAddress = m_deviceInfos[i].IpAddress;
+          uint subnetMask = m_deviceInfos[i].SubnetMask;
 
           IInteger interfaceIPAddress = (IInteger)m_system.GetTLInterfaceNodeMap(m_deviceInfos[i]).GetNode("GevInterfaceSubnetIPAddress");
           IInteger interfaceSubnetMask = (IInteger)m_system.GetTLInterfaceNodeMap(m_deviceInfos[i]).GetNode("GevInterfaceSubnetMask");

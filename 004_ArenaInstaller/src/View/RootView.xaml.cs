@@ -88,9 +88,6 @@ namespace ArenaInstaller.View
             this.contentCanvas.Children.Add(m_ConfirmInstallPage);
             this.contentCanvas.Children.Add(m_ProgressPage);
             this.contentCanvas.Children.Add(m_FinishPage);
-
-
-            string s = BaseUriHelper.GetBaseUri(this).ToString();
         }
 
         /// <summary>

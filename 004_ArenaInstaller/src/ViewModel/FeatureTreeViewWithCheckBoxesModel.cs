@@ -142,9 +142,7 @@ namespace ArenaInstaller.ViewModel
             root_node.Initialize();
             root_node.SetDefaults(profileType);
 
-            List<FeatureTreeViewWithCheckboxesModel> tmp_list = new List<FeatureTreeViewWithCheckboxesModel>();
-            tmp_list.Add(root_node);
-            return tmp_list;
+            return new List<FeatureTreeViewWithCheckboxesModel> { root_node };
         }
 
         /// <summary>
@@ -184,7 +182,6 @@ namespace ArenaInstaller.ViewModel
         public static bool IsItemCheckedHelper(FeatureTreeViewWithCheckboxesModel root, string itemName)
         {
             // If the current root is checked or partially checked, return true.
-            bool retval = false;
             // Item names carry an architecture suffix, e.g. "feat.arena.core_runtime" becomes
             // "feat.arena.core_runtime.x64" on a 64-bit system. A null (partial) state counts as
             // chosen.
@@ -203,14 +200,13 @@ namespace ArenaInstaller.ViewModel
             // Recursively finish searching the tree.
             foreach (FeatureTreeViewWithCheckboxesModel item in root.Children)
             {
-                retval = IsItemCheckedHelper(item, itemName);
-                if (retval == true)
+                if (IsItemCheckedHelper(item, itemName))
                 {
                     return true;
                 }
             }
 
-            return retval;
+            return false;
         }
 
 

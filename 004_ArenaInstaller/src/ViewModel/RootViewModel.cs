@@ -639,15 +639,13 @@ namespace ArenaInstaller.ViewModel
             // Check whether we have a valid drive
             if (error || !Directory.Exists(dir))
             {
-                MessageBoxButton MsgBox = MessageBoxButton.OK;
-                MessageBoxResult result = MessageBoxResult.None;
                 // The box is shown through the view's dispatcher, so validation can be called from
                 // a thread other than the UI thread. Invoke blocks until the user dismisses the
                 // box.
                 ArenaBA.View.Dispatcher.Invoke(() =>
                 {
-                    result = System.Windows.MessageBox.Show(ArenaBA.View, msg, "Arena SDK",
-                        MsgBox, MessageBoxImage.Error);
+                    System.Windows.MessageBox.Show(ArenaBA.View, msg, "Arena SDK",
+                        MessageBoxButton.OK, MessageBoxImage.Error);
                 });
                 return false;
             }
