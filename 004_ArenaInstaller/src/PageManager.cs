@@ -399,7 +399,7 @@ namespace ArenaInstaller
                     currPage = Pages.ConfirmInstallPage;
 
                     // Determine which copy of the driver is to be installed.
-                    String driverId = "feat.lucid.driver" + (ArenaInstaller.Wow.Is64BitOperatingSystem == true ? ".x64" : ".x86");
+                    String driverId = "feat.lucid.driver" + (ArenaInstaller.Wow.Is64BitOperatingSystem ? ".x64" : ".x86");
 
                     // If the driver is marked for installation on this machine, update text.
                     if (FeatureTreeViewWithCheckboxesModel.IsItemChecked(m_rootViewModel.ArenaFeatureTree, driverId))

@@ -239,7 +239,7 @@ namespace FeatureTree
     public bool IsNodeReadOnly(string UId, string nodeName)
     {
       // Compares against the enum name "RO", so every other mode counts as writable.
-      return GetNodeAccessMode(UId, nodeName) == "RO" ? true : false;
+      return GetNodeAccessMode(UId, nodeName) == "RO";
     }
 
     public bool IsNodeType(string UId, string nodeName, string nodeType)
@@ -248,7 +248,7 @@ namespace FeatureTree
       INode node = m_nodeMap.GetNode(nodeName);
 
       string t = node.PrincipalInterfaceType.ToString();
-      return (t == nodeType ? true : false);
+      return t == nodeType;
     }
 
     public bool IsNetworkValid(string UId)

@@ -78,7 +78,7 @@ namespace FeatureTree
               // The value box takes focus and shows a border only for writable nodes; otherwise it
               // reads like a label.
               NodeInfoListView.Items.Add(new TreeItemInfo() { Name = "Value: ", Value = value, 
-                Editable = (!readOnly ? true : false), Border = (!readOnly ? 1 : 0) });
+                Editable = !readOnly, Border = (!readOnly ? 1 : 0) });
             }
 
             // Ranges and choices are added only for writable enumerations, floats and integers.
@@ -98,7 +98,7 @@ namespace FeatureTree
             NodeInfoListView.Items.Add(new TreeItemInfo() { Name = "Access Mode: ", Value = mode});
 
             NodeInfoListView.Items.Add(new TreeItemInfo() { Name = "Value: ", Value = "0",
-              Editable = (!readOnly ? true : false), Border = (!readOnly ? 1 : 0) });
+              Editable = !readOnly, Border = (!readOnly ? 1 : 0) });
 
             NodeInfoListView.Items.Add(new TreeItemInfo() {
                 Name = Arena.GetAdditionalNodeInfo(treeItem.UId, treeItem.Title), Visible = "Hidden" });

@@ -35,7 +35,7 @@ namespace ArenaInstaller.View
                                   e.Handled = true;
                                   // Undo is available while the root is checked or partly checked
                                   // (null), and disabled only when it is fully unchecked.
-                                  e.CanExecute = root.IsChecked == false ? false : true;
+                                  e.CanExecute = root.IsChecked != false;
                               }));
             // Set focus on the control
             treeView.Focus();

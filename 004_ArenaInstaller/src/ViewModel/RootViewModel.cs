@@ -176,7 +176,7 @@ namespace ArenaInstaller.ViewModel
             {
                 // The blurb is only replaced when the option becomes selected. Clearing the option
                 // leaves the last blurb in place.
-                if (value == true)
+                if (value)
                     SelectedProfileBlurb = "Selected Installation Profile: Camera User";
                 m_InstallType_CameraUserChecked = value;
                 OnPropertyChanged(nameof(InstallType_CameraUserChecked));
@@ -193,7 +193,7 @@ namespace ArenaInstaller.ViewModel
             {
                 // The blurb is only replaced when the option becomes selected. Clearing the option
                 // leaves the last blurb in place.
-                if (value == true)
+                if (value)
                     SelectedProfileBlurb = "Selected Installation Profile: Developer";
                 m_InstallType_DeveloperChecked = value;
                 OnPropertyChanged(nameof(InstallType_DeveloperChecked));
@@ -209,7 +209,7 @@ namespace ArenaInstaller.ViewModel
             {
                 // The blurb is only replaced when the option becomes selected. Clearing the option
                 // leaves the last blurb in place.
-                if (value == true)
+                if (value)
                     SelectedProfileBlurb = "Selected Installation Profile: Custom";
                 m_InstallType_CustomChecked = value;
                 OnPropertyChanged(nameof(InstallType_CustomChecked));
