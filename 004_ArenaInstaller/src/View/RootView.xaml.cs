@@ -15,7 +15,7 @@ namespace ArenaInstaller.View
 {
     public partial class RootView : Window
     {
-        public WelcomePage m_WelcomPage;
+        public WelcomePage m_WelcomePage;
         public WelcomePageModifyRepair m_WelcomePageModifyRepair;
         public LicencePage m_LicencePage;
         public InstallTypePage m_InstallTypePage;
@@ -38,7 +38,7 @@ namespace ArenaInstaller.View
 
             // Every page is built once up front and kept for the window's lifetime; moving between
             // screens reuses these instances.
-            m_WelcomPage = new WelcomePage(viewModel);
+            m_WelcomePage = new WelcomePage(viewModel);
             m_WelcomePageModifyRepair = new WelcomePageModifyRepair(viewModel);
             m_LicencePage = new LicencePage(viewModel);
             m_InstallTypePage = new InstallTypePage(viewModel);
@@ -52,34 +52,34 @@ namespace ArenaInstaller.View
 
             // Set in code rather than XAML because the binding targets controls inside child pages
             // that are created here.
-            var myBinding = new Binding("FeatureSelectionPageEnabled");
+            var featureListBinding = new Binding("FeatureSelectionPageEnabled");
             // Source is set explicitly, so the binding does not depend on the page's own
             // DataContext.
-            myBinding.Source = this.DataContext;
-            myBinding.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
-            this.m_FeatureListPage.FeatureListPageControl.SetBinding(TextBlock.VisibilityProperty, myBinding);
+            featureListBinding.Source = this.DataContext;
+            featureListBinding.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
+            this.m_FeatureListPage.FeatureListPageControl.SetBinding(TextBlock.VisibilityProperty, featureListBinding);
             
             // Label, text box and button all follow one flag, so the folder picker shows or hides
             // as a unit.
-            Binding bindingOver = new Binding("InstallType_ChangeInstallDirControlsEnabled");
-            bindingOver.Source = this.DataContext;
-            bindingOver.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
-            this.m_InstallTypePage.InstallFolderLabel.SetBinding(Label.VisibilityProperty, bindingOver);
+            Binding folderLabelBinding = new Binding("InstallType_ChangeInstallDirControlsEnabled");
+            folderLabelBinding.Source = this.DataContext;
+            folderLabelBinding.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
+            this.m_InstallTypePage.InstallFolderLabel.SetBinding(Label.VisibilityProperty, folderLabelBinding);
             
-            Binding bindingTextBoxOver = new Binding("InstallType_ChangeInstallDirControlsEnabled");
-            bindingTextBoxOver.Source = this.DataContext;
-            bindingTextBoxOver.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
-            bindingTextBoxOver.Mode = BindingMode.TwoWay;
-            this.m_InstallTypePage.InstallFolderTextBox.SetBinding(TextBox.VisibilityProperty, bindingTextBoxOver);
+            Binding folderTextBoxBinding = new Binding("InstallType_ChangeInstallDirControlsEnabled");
+            folderTextBoxBinding.Source = this.DataContext;
+            folderTextBoxBinding.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
+            folderTextBoxBinding.Mode = BindingMode.TwoWay;
+            this.m_InstallTypePage.InstallFolderTextBox.SetBinding(TextBox.VisibilityProperty, folderTextBoxBinding);
 
-            Binding bindingButtonOver = new Binding("InstallType_ChangeInstallDirControlsEnabled");
-            bindingButtonOver.Source = this.DataContext;
-            bindingButtonOver.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
-            this.m_InstallTypePage.InstallFolderButton.SetBinding(Button.VisibilityProperty, bindingButtonOver);
+            Binding folderButtonBinding = new Binding("InstallType_ChangeInstallDirControlsEnabled");
+            folderButtonBinding.Source = this.DataContext;
+            folderButtonBinding.Converter = new System.Windows.Controls.BooleanToVisibilityConverter();
+            this.m_InstallTypePage.InstallFolderButton.SetBinding(Button.VisibilityProperty, folderButtonBinding);
              
             // All pages sit stacked on one canvas; which one is seen depends on visibility, and
             // adding order sets which draws on top.
-            this.contentCanvas.Children.Add(m_WelcomPage);
+            this.contentCanvas.Children.Add(m_WelcomePage);
             this.contentCanvas.Children.Add(m_WelcomePageModifyRepair);
             this.contentCanvas.Children.Add(m_LicencePage);
             this.contentCanvas.Children.Add(m_InstallTypePage);
